@@ -1,0 +1,7 @@
+namespace zenraLix.Configuration
+{
+    public class EmailServiceConfiguration
+    {
+        public string EmailServiceApi { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace zenraLix.Configuration
+{
+    public class RedisConfiguration
+    {
+        public string ConnectionString { get; set; }
+    }
+}

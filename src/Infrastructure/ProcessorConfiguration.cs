@@ -1,0 +1,7 @@
+namespace zenraLix.Infrastructure
+{
+    public class ProcessorConfiguration
+    {
+        public int PollIntervalMilliseconds { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace zenraLix.Integrations.CurrencyLayer
+{
+    public class Constants
+    {
+        public static readonly string USD = "USD";
+    }
+}

@@ -1,0 +1,7 @@
+namespace zenraLix.Integrations.Ticketing
+{
+    public class Ticket
+    {
+        public string Id { get; set; }
+    }
+}
