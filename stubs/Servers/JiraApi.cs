@@ -84,7 +84,7 @@ namespace Stubs.Servers
                             description = issue.Description,
                             issuetype = new { name = issue.Type },
                             components = issue.Components.Select(ToJson),
-                            attachment = issue.Attachments.Select(a => new { id = a.Id.ToString(), filename = a.FileName, size = a.Data.Length })
+                            attachment = issue.Attachments.Select(ToJson)
                         }
                     });
                 }
@@ -120,7 +120,7 @@ namespace Stubs.Servers
                     }
 
                     issue.Attachments.AddRange(uploaded);
-                    return Results.Json(uploaded.Select(a => new { id = a.Id.ToString(), filename = a.FileName, size = a.Data.Length }));
+                    return Results.Json(uploaded.Select(ToJson));
                 }
             });
 
@@ -162,6 +162,11 @@ namespace Stubs.Servers
         private static object ToJson(Component component)
         {
             return new { id = component.Id.ToString(), name = component.Name, project = component.Project };
+        }
+
+        private static object ToJson(Attachment attachment)
+        {
+            return new { id = attachment.Id.ToString(), filename = attachment.FileName, size = attachment.Data.Length };
         }
 
         private static IResult Error(string message)

@@ -36,13 +36,14 @@ namespace zenraLix.Tests
     public class ExampleApiTests : IClassFixture<WebApplicationFactory<Program>>
     {
         private readonly WebApplicationFactory<Program> m_factory;
+        private readonly BasicAuthenticationConfiguration m_credentials;
         private readonly string m_authorization;
 
         public ExampleApiTests(WebApplicationFactory<Program> factory)
         {
             m_factory = factory;
-            var credentials = factory.Services.GetRequiredService<IOptions<BasicAuthenticationConfiguration>>().Value;
-            m_authorization = Basic(credentials.Username + ":" + credentials.Password);
+            m_credentials = factory.Services.GetRequiredService<IOptions<BasicAuthenticationConfiguration>>().Value;
+            m_authorization = Basic(m_credentials.Username + ":" + m_credentials.Password);
         }
 
         private static string Basic(string pair)
@@ -110,8 +111,7 @@ namespace zenraLix.Tests
         public async Task BasicGuardLetsOnlyTheConfiguredUserIn()
         {
             Assert.Equal(HttpStatusCode.OK, (await PostAsync("{\"name\":\"box\",\"quantity\":1}")).StatusCode);
-            var credentials = m_factory.Services.GetRequiredService<IOptions<BasicAuthenticationConfiguration>>().Value;
-            foreach (var authorization in new[] { Basic(credentials.Username + ":wrong"), "", "Bearer " + m_authorization.Substring(6), "Basic %%%", Basic("user:pa:ss") })
+            foreach (var authorization in new[] { Basic(m_credentials.Username + ":wrong"), "", "Bearer " + m_authorization.Substring(6), "Basic %%%", Basic("user:pa:ss") })
             {
                 Assert.Equal(HttpStatusCode.Forbidden, (await PostAsync("{\"name\":\"box\",\"quantity\":1}", authorization: authorization)).StatusCode);
             }
