@@ -33,7 +33,7 @@ namespace zenraLix.Api
                 {
                     object dataValue = originalException.Data[key];
                     if (key is string &&
-                        dataValue is int)
+                        dataValue is IConvertible)
                     {
                         error.Data.Add((string)key, dataValue);
                     }

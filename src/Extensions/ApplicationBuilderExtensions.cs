@@ -49,7 +49,7 @@ namespace zenraLix.Extensions
                 {
                     var content = await reader.ReadToEndAsync();
                     
-                    if(httpContext.Request.ContentType == "application/xml")
+                    if(httpContext.Request.GetTypedHeaders().ContentType?.MediaType.Equals("application/xml", StringComparison.OrdinalIgnoreCase) == true)
                     {
                         content = RedactXml(content, settingsAction);
                     }

@@ -30,6 +30,10 @@ namespace zenraLix.Extensions
                 {
                     exceptions.Add(task.Exception);
                 }
+                else if (task.IsCanceled)
+                {
+                    exceptions.Add(new TaskCanceledException(task));
+                }
                 tasks.Remove(task);
             }
 

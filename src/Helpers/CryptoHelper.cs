@@ -14,7 +14,7 @@ namespace zenraLix.Helpers
     {
         public static string Sign(string payload, string privateKey)
         {
-            var cryptoServiceProvider = GetPrivateKeyCryptoServiceProvider(privateKey);
+            using var cryptoServiceProvider = GetPrivateKeyCryptoServiceProvider(privateKey);
 
             var signature = cryptoServiceProvider.SignData(System.Text.Encoding.UTF8.GetBytes(payload),
                 HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);

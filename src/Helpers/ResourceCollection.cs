@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Reflection;
 using zenraLix.Exceptions;
@@ -11,7 +11,7 @@ namespace zenraLix.Helpers
         private readonly string m_subPath;
         private readonly string m_defaultExtension;
         private readonly Assembly m_assembly;
-        private readonly Dictionary<string, string> m_resourceCache = new Dictionary<string, string>();
+        private readonly ConcurrentDictionary<string, string> m_resourceCache = new ConcurrentDictionary<string, string>();
         private readonly object m_syncRoot = new Object();
 
 
@@ -41,7 +41,7 @@ namespace zenraLix.Helpers
                         if (!m_resourceCache.TryGetValue(resource, out content))
                         {
                             content = ReadEmbeddedResource(resource);
-                            m_resourceCache.Add(resource, content);
+                            m_resourceCache.TryAdd(resource, content);
                         }
                     }
                 }

@@ -31,7 +31,7 @@ namespace zenraLix.Infrastructure
             catch (Exception e)
             {
                 m_logger.LogError(e, "Error occured in Queue Strategy processing");
-                return true;
+                return false;
             }
         }
 

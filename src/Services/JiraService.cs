@@ -130,6 +130,8 @@ namespace zenraLix.Services
             {
                 ProjectKey = m_board
             });
+
+            componentNames.Add(tag.ToLower());
         }
 
         private async Task AddAttachmentsAsync(string issueId, IEnumerable<TicketAttachment> attachments)

@@ -12,11 +12,13 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json.Linq;
 using zenraLix.Api;
 using zenraLix.Configuration;
 using zenraLix.Http.Api;
+using zenraLix.Infrastructure;
 using zenraLix.Infrastructure.Contracts;
 using zenraLix.Infrastructure.QueueStrategy;
 using zenraLix.Services.SocketException;
@@ -29,7 +31,7 @@ namespace zenraLix.Tests
         [HttpGet("failing/{reason}")]
         public string Get(string reason)
         {
-            throw reason == "timeout" ? new TimeoutException("late") : new InvalidOperationException(reason);
+            throw reason == "timeout" ? new TimeoutException("late") : new InvalidOperationException(reason) { Data = { ["Order"] = "A-1" } };
         }
     }
 
@@ -54,7 +56,7 @@ namespace zenraLix.Tests
         private async Task<HttpResponseMessage> PostAsync(string body, string contentType = "application/json", string authorization = null, string activityId = null)
         {
             var request = new HttpRequestMessage(HttpMethod.Post, "/items") { Content = new StringContent(body) };
-            request.Content.Headers.ContentType = new MediaTypeHeaderValue(contentType);
+            request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(contentType);
             if (authorization != "")
             {
                 request.Headers.Add("Authorization", authorization ?? m_authorization);
@@ -93,6 +95,7 @@ namespace zenraLix.Tests
                 Assert.False((bool)reply["Ok"]);
                 Assert.Equal("InvalidOperationException", (string)reply["Error"]["type"]);
                 Assert.Equal("broken", (string)reply["Error"]["message"]);
+                Assert.Equal("A-1", (string)reply["Error"]["data"]["Order"]);
                 Assert.Equal(environment == "Production", reply["Error"]["debugInfo"].Type == JTokenType.Null);
                 Assert.Equal("Try again: late", (string)mapped["Error"]["message"]);
             }
@@ -125,6 +128,7 @@ namespace zenraLix.Tests
             var response = await PostAsync("{\"name\":\"box\",\"quantity\":1,\"password\":\"secret\"}", activityId: activityId);
             var reply = await ReadAsync(response);
             var xml = await ReadAsync(await PostAsync("<ItemRequest><Name>bag</Name><Password>secret</Password></ItemRequest>", "application/xml"));
+            var xmlWithCharset = await ReadAsync(await PostAsync("<ItemRequest><Name>bag</Name><Password>secret</Password></ItemRequest>", "application/xml; charset=utf-8"));
 
             Assert.Equal(activityId, response.Headers.GetValues("X-ACTIVITY-ID").Single());
             Assert.Equal(activityId, (string)reply["activityId"]);
@@ -132,6 +136,7 @@ namespace zenraLix.Tests
             Assert.Equal("{\"name\":\"box\",\"quantity\":1,\"password\":\"***\"}", (string)reply["content"]);
             Assert.Equal("box", (string)reply["item"]["payload"]["name"]);
             Assert.Contains("<Password>***</Password>", (string)xml["content"]);
+            Assert.Contains("<Password>***</Password>", (string)xmlWithCharset["content"]);
             Assert.Equal("bag", (string)xml["item"]["payload"]["name"]);
             foreach (var sent in new[] { null, "not-a-guid" })
             {
@@ -171,6 +176,14 @@ namespace zenraLix.Tests
             public DateTime UpdatedDate { get; set; }
         }
 
+        private class UnreachableStoreStrategy : IQueueStrategy
+        {
+            public Task<bool> ProcessQueueAsync(IQueue queue, Func<IQueueItem, Task> processItemAsync)
+            {
+                throw new TimeoutException("store unreachable");
+            }
+        }
+
         [Fact]
         public async Task QueuedItemsAreProcessedInTheBackground()
         {
@@ -197,6 +210,8 @@ namespace zenraLix.Tests
             Assert.Throws<ArgumentException>(() => new ConcurrentQueueStrategy(Options.Create(new ConcurrentQueueConfiguration { ConcurrencyFactor = 257 }), null));
             await Assert.ThrowsAsync<InvalidCastException>(() => new ItemQueue().UpdateAsync(new OtherItem()));
             await Assert.ThrowsAsync<InvalidCastException>(() => new ItemPayloadHandler().ProcessAsync(new OtherItem()));
+            // A failing strategy reports nothing processed, so the hosted service waits before the next iteration.
+            Assert.False(await new QueueProcessor(null, new ItemQueue(), new UnreachableStoreStrategy(), NullLogger<QueueProcessor>.Instance).ExcecuteIterationAsync());
         }
     }
 }

@@ -107,6 +107,8 @@ namespace zenraLix.Tests
 
             logger.LogWarning("Slow import");
             logger.LogError(new InvalidOperationException("disk full"), "Import of {File} failed", "orders.csv");
+            // An alert that cannot be posted does not break the code that logs.
+            new TeamsLogger(new Uri(m_servers.Url + "/teams/missing"), new ApiClient()).LogError("Import failed");
 
             var card = (JObject)Assert.Single(await ReceivedAsync("/teams/webhook"));
             var facts = card["Sections"][0]["Facts"];

@@ -1,6 +1,6 @@
 /*
  * The error part of a JSON error reply: the exception's type and message, its stack lines unless
- * they are masked, and the integer values of its Data.
+ * they are masked, and the plain values (numbers, strings, dates and the like) of its Data.
  */
 using System.Collections.Generic;
 

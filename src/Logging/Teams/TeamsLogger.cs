@@ -3,6 +3,7 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace zenraLix.Logging.Teams
 {
@@ -41,7 +42,13 @@ namespace zenraLix.Logging.Teams
             var teamsAlertContext = new TeamsAlertContext { Exception = formatter(state, exception), EventContext = JsonConvert.SerializeObject(state) };
 
             var message = new Message().FrameMessage(teamsAlertContext, summary, activityTitle, themeColor, messageText);
-            m_client.PostJsonAsync(m_microsoftTeamsUrl, message, additionalHeaders).Wait();
+            try
+            {
+                Task.Run(() => m_client.PostJsonAsync(m_microsoftTeamsUrl, message, additionalHeaders)).Wait();
+            }
+            catch (AggregateException)
+            {
+            }
         }
     }
 }
