@@ -10,11 +10,18 @@ namespace zenraLix.Providers
     {
         public bool IsAuthenticated(string message, string signature, string publicKey)
         {
-            byte[] signatureBytes = Convert.FromBase64String(signature);
-            using (RSACryptoServiceProvider rsaProvider = GetPublicKeyCryptoServiceProvider(publicKey))
+            try
             {
-                byte[] dataBytes = Encoding.UTF8.GetBytes(message);
-                return rsaProvider.VerifyData(dataBytes, signatureBytes, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                byte[] signatureBytes = Convert.FromBase64String(signature);
+                using (RSACryptoServiceProvider rsaProvider = GetPublicKeyCryptoServiceProvider(publicKey))
+                {
+                    byte[] dataBytes = Encoding.UTF8.GetBytes(message);
+                    return rsaProvider.VerifyData(dataBytes, signatureBytes, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                }
+            }
+            catch (Exception exception) when (exception is FormatException || exception is InvalidCastException)
+            {
+                return false;
             }
         }
 
