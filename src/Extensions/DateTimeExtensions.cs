@@ -25,9 +25,9 @@ namespace zenraLix.Extensions
         /// </summary>
         public static DateTime ToEasternStandardTime(this DateTime utcDateTime)
         {
-            var easterTimeZone = GetEasternStandardTimeZone();
+            var easternTimeZone = GetEasternStandardTimeZone();
 
-            return TimeZoneInfo.ConvertTimeFromUtc(utcDateTime, easterTimeZone);
+            return TimeZoneInfo.ConvertTimeFromUtc(utcDateTime, easternTimeZone);
         }
 
         /// <summary>
@@ -35,9 +35,9 @@ namespace zenraLix.Extensions
         /// </summary>
         public static DateTime ToUtcDateTime(this DateTime dateTime)
         {
-            var easterTimeZone = GetEasternStandardTimeZone();
+            var easternTimeZone = GetEasternStandardTimeZone();
 
-            return TimeZoneInfo.ConvertTimeToUtc(dateTime, easterTimeZone);
+            return TimeZoneInfo.ConvertTimeToUtc(dateTime, easternTimeZone);
         }
 
         private static TimeZoneInfo GetEasternStandardTimeZone()

@@ -22,13 +22,13 @@ namespace zenraLix.Extensions
                 return value.ToString();
             }
 
-            DisplayAttribute[] DisplayAttribute = field.GetCustomAttributes(typeof(DisplayAttribute), false) as DisplayAttribute[];
-            if (!DisplayAttribute.Any())
+            DisplayAttribute[] displayAttributes = field.GetCustomAttributes(typeof(DisplayAttribute), false) as DisplayAttribute[];
+            if (!displayAttributes.Any())
             {
                 return value.ToString();
             }
 
-            return DisplayAttribute[0].Name;
+            return displayAttributes[0].Name;
         }
 
         public static bool TryGetEnumByDescription<TEnum>(string name, out TEnum value) where TEnum : struct

@@ -42,11 +42,11 @@ namespace zenraLix.Helpers
                     D = keyParameters.Exponent.ToByteArrayUnsigned(),
                     Exponent = keyParameters.PublicExponent.ToByteArrayUnsigned()
                 };
-                var rcsp = new RSACryptoServiceProvider();
+                var rsaProvider = new RSACryptoServiceProvider();
 
-                rcsp.ImportParameters(rsaParameters);
+                rsaProvider.ImportParameters(rsaParameters);
 
-                return rcsp;
+                return rsaProvider;
             }
         }
     }

@@ -24,13 +24,13 @@ namespace zenraLix.Common.Services
 
         public string Decrypt(string cipherString, string key)
         {
-            var valueArray2 = Convert.FromBase64String(cipherString);
+            var valueArray = Convert.FromBase64String(cipherString);
             var cryptoServiceProvider = BuildTripleDESCryptoServiceProvider(key);
-            var resultArray2 = cryptoServiceProvider.CreateDecryptor().TransformFinalBlock(valueArray2, 0, valueArray2.Length);
+            var resultArray = cryptoServiceProvider.CreateDecryptor().TransformFinalBlock(valueArray, 0, valueArray.Length);
 
             cryptoServiceProvider.Clear();
 
-            return Encoding.UTF8.GetString(resultArray2);
+            return Encoding.UTF8.GetString(resultArray);
         }
 
         public TripleDESCryptoServiceProvider BuildTripleDESCryptoServiceProvider(string key)
