@@ -18,7 +18,7 @@ namespace zenraLix.Api
             var error = new ApiError();
             if (builderMap.ContainsKey(originalException.GetType()))
             {
-                error = builderMap[(originalException.GetType())](originalException);
+                error = builderMap[originalException.GetType()](originalException);
             }
             else
             {

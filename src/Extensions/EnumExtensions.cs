@@ -110,7 +110,7 @@ namespace zenraLix.Extensions
 
             foreach (FieldInfo field in enumType.GetFields())
             {
-                var attribute = (Attribute.GetCustomAttribute(field, attributeType));
+                var attribute = Attribute.GetCustomAttribute(field, attributeType);
                 if (attribute != null)
                 {
                     string attributeValue = (string)attribute.GetType().GetProperty(attributePropertyName).GetValue(attribute);

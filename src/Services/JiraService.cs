@@ -81,7 +81,7 @@ namespace zenraLix.Services
             var issue = m_restClient.CreateIssue(m_board);
             issue.Summary = ticket.Title;
             issue.Description = ticket.Description;
-            issue.Type = (JiraIssueType.Bug).ToString();
+            issue.Type = JiraIssueType.Bug.ToString();
 
             return issue;
         }

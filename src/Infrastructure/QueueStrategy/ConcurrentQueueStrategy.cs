@@ -37,8 +37,7 @@ namespace zenraLix.Infrastructure.QueueStrategy
 
             await Task.WhenAll(taskCollection);
 
-            var anytask = taskCollection.Any();
-            return anytask;
+            return taskCollection.Any();
         }
 
         private async Task<bool> TryProcessItemAsync(ICollection<Task> taskCollection, IQueue queue,
